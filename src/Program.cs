@@ -59,10 +59,10 @@ namespace Png2AlphaBmp
                         System.Drawing.Color BitmapPixA;
                         System.Drawing.Color BitmapPixB;
                         BitmapPixA = Bmp2.GetPixel(X, Y);
-                        // Alpha is read from the unscaled source file at the same X,Y. So the
-                        // source must be at least W by H pixels, or GetPixel throws.
+                        // Alpha is read from the source file's pixel under the centre of X,Y once
+                        // the source is scaled to W by H, as its colours were.
                         BitmapPixB = System.Drawing.Color.FromArgb(
-                            Bmp1.GetPixel(X, Y).A, 
+                            Bmp1.GetPixel((2 * X + 1) * Bmp1.Width / (2 * W), (2 * Y + 1) * Bmp1.Height / (2 * H)).A, 
                             BitmapPixA.R, 
                             BitmapPixA.G, 
                             BitmapPixA.B);
