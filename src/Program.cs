@@ -69,6 +69,7 @@ namespace Png2AlphaBmp
                         Bmp2.SetPixel(X, Y, BitmapPixB);
                     }
                 }
+                Bmp1.Dispose();
                 Bmp2.Save(Destination, System.Drawing.Imaging.ImageFormat.Bmp);
             }
         }
