@@ -71,6 +71,7 @@ namespace Png2AlphaBmp
                 }
                 Bmp1.Dispose();
                 Bmp2.Save(Destination, System.Drawing.Imaging.ImageFormat.Bmp);
+                Bmp2.Dispose(); Str.Dispose();
             }
         }
 
