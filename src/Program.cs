@@ -79,7 +79,7 @@ namespace Png2AlphaBmp
         {
             // A missing file gives a null stream, which BitmapImage then rejects at EndInit.
             if (!File.Exists(F)) { return null; };
-            FileStream FS = new FileStream(F, FileMode.Open);
+            FileStream FS = new FileStream(F, FileMode.Open, FileAccess.Read);
             BinaryReader BR = new BinaryReader(FS);
             MemoryStream MS = new MemoryStream(BR.ReadBytes((int)FS.Length));
             BR.Close();
