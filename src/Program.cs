@@ -16,10 +16,10 @@ namespace Png2AlphaBmp
         public static void MakeAlphaBMP(string Source, string Destination)
         {
             BitmapImage Bmp = new BitmapImage();
-            // H = 0x144 / 2 = 162 and W = 0x6c / 2 = 54; the PNG is decoded and rendered at this
+            // H = 162 and W = 54; the PNG is decoded and rendered at this
             // size.
-            int H = 0x144 / 2;
-            int W = 0x6c / 2;
+            int H = 162;
+            int W = 54;
             DrawingVisual Drw = new DrawingVisual();
             RenderTargetBitmap Rtb = new RenderTargetBitmap(W, H, 96.0, 96.0, PixelFormats.Pbgra32);
             MemoryStream Str = new MemoryStream();
