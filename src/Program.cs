@@ -40,7 +40,6 @@ namespace Png2AlphaBmp
                 // Fill with black first, so transparent areas come out black in RGB once the image
                 // is drawn over them.
                 dc.DrawRectangle(System.Windows.Media.Brushes.Black, null, Rct);
-                Rct = new Rect(0, 0, W, H);
                 dc.DrawImage(Bmp, Rct);
             }
             Rtb.Render(Drw);
